@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 using Newtonsoft.Json;
 using ADOX;
 using ADODB;
+using Index = ADOX.Index;
 using System.Data;
 using System.IO;
 using System.Linq;
