@@ -927,9 +927,9 @@ namespace AccessExec
                 row.Add("default_value", rs.Fields["COLUMN_DEFAULT"].Value);
                 row.Add("ordinal_position", rs.Fields["ORDINAL_POSITION"].Value);
                 row.Add("attributes", defColumnAttribute(colum, fields));
-                // The check is an equality test, not a flag test. A column that is nullable and
-                // also carries another attribute bit reports required = true.
-                if (colum.Attributes == ADOX.ColumnAttributesEnum.adColNullable)
+                // Attributes holds flags: a column with the nullable flag is not required, whatever
+                // other flag it carries.
+                if (colum.Attributes.HasFlag(ADOX.ColumnAttributesEnum.adColNullable))
                 {
                     row.Add("required", false);
                 }
@@ -1286,7 +1286,7 @@ namespace AccessExec
                 return 16;
             }
             else 
-            if (column.Attributes == ADOX.ColumnAttributesEnum.adColFixed)
+            if (column.Attributes.HasFlag(ADOX.ColumnAttributesEnum.adColFixed))
             {
                 return 1;
             }
@@ -1581,7 +1581,8 @@ namespace AccessExec
                 {
                     sbData.Append(key);
                     sbData.Append(sep3);
-                    sbData.Append(row[key]);
+                    // A null value, such as a column with no default, is appended as an object.
+                    sbData.Append((object)row[key]);
                     if (i < row.Keys.Count)
                     {
                         sbData.Append(sep2);
