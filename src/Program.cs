@@ -1365,7 +1365,8 @@ namespace AccessExec
 
                     sbData.Append(key);
                     sbData.Append(sep3);
-                    sbData.Append(row[key]);
+                    // A null value, such as a missing date, is appended as an object.
+                    sbData.Append((object)row[key]);
                     if (i < row.Keys.Count)
                     {
                         sbData.Append(sep2);
