@@ -711,18 +711,17 @@ namespace AccessExec
                         dictionary.Add("attributes", 0);
                     }
                         
-                    // Every column adds the same "fields" key, so a key with more than one column
-                    // throws ArgumentException on the second Add. The caller turns that into an
-                    // HResult string.
+                    // Each column gets its own row with the key's values, so a key with more than
+                    // one column gives a row per column.
                     foreach (Column column in key.Columns)
                     {
                         Dictionary<string,dynamic> dictionary2 = new Dictionary<string,dynamic>();
                         dictionary2.Add("name", column.Name);
                         dictionary2.Add("foreign_name", column.RelatedColumn);
-                        dictionary.Add("fields", dictionary2);
+                        Dictionary<string,dynamic> row = new Dictionary<string,dynamic>(dictionary);
+                        row.Add("fields", dictionary2);
+                        toReturnList.Add(row);
                     }
-                        
-                    toReturnList.Add(dictionary);
                 }
             }
 
@@ -775,13 +774,11 @@ namespace AccessExec
                             Dictionary<string,dynamic> dictionary2 = new Dictionary<string,dynamic>();
                             dictionary2.Add("name", column.Name);
                             dictionary2.Add("foreign_name", column.RelatedColumn);
-                            // Adding "fields" again for a second column of the same key throws.
-                            // Multi-column relations therefore end the whole listing with an
-                            // HResult string.
-                            dictionary.Add("fields", dictionary2);
+                            // As in the single-table version, a row per column of the key.
+                            Dictionary<string,dynamic> row = new Dictionary<string,dynamic>(dictionary);
+                            row.Add("fields", dictionary2);
+                            toReturnList.Add(row);
                         }
-                        
-                        toReturnList.Add(dictionary);
                     }
                 }
             }

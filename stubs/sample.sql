@@ -28,6 +28,13 @@ CREATE TABLE order_lines (
     PRIMARY KEY (order_id, line)
 );
 
+CREATE TABLE returns (
+    order_id INTEGER NOT NULL,
+    line SMALLINT NOT NULL,
+    reason TEXT,
+    FOREIGN KEY (order_id, line) REFERENCES order_lines (order_id, line)
+);
+
 CREATE VIEW order_details AS SELECT order_lines.order_id, products.name, order_lines.quantity FROM order_lines INNER JOIN products ON products.id = order_lines.product_id;
 CREATE VIEW used_categories AS SELECT DISTINCT category FROM products;
 

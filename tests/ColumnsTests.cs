@@ -33,7 +33,7 @@ namespace AccessExec.Tests
         {
             var columns = Run.Rows(command, "");
             // Every column of the tables, sqlite_sequence and the views.
-            Assert.Equal(20, columns.Count);
+            Assert.Equal(23, columns.Count);
             Assert.Equal("True", columns.Single(row => row["name"] == "placed")["required"]);
             Assert.Equal(new[] { "2", "10" }, new[] { columns.Single(row => row["name"] == "price")["decimal"], columns.Single(row => row["name"] == "price")["size"] });
             Assert.Equal("False", columns.Single(row => row["name"] == "added")["required"]);

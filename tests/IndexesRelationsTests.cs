@@ -56,6 +56,9 @@ namespace AccessExec.Tests
                 new[] { "products", "categories", "256", Pair(command, "category", "code") },
                 new[] { "order_lines", "products", "0", Pair(command, "product_id", "id") },
                 new[] { "order_lines", "orders", "4096", Pair(command, "order_id", "id") },
+                // A key on two columns: a row per column.
+                new[] { "returns", "order_lines", "0", Pair(command, "order_id", "order_id") },
+                new[] { "returns", "order_lines", "0", Pair(command, "line", "line") },
             }, relations);
         }
 
@@ -69,6 +72,10 @@ namespace AccessExec.Tests
             Assert.Equal(new[] { "0", "4096" }, relations.Select(row => row["attributes"]));
             Assert.Equal(Pair(command, "order_id", "id"), relations[1]["fields"]);
             Assert.Equal(2, relations.Select(row => row["name"]).Distinct().Count());
+
+            var columns = Run.Rows(command, "returns");
+            Assert.Equal(new[] { Pair(command, "order_id", "order_id"), Pair(command, "line", "line") }, columns.Select(row => row["fields"]));
+            Assert.Single(columns.Select(row => row["name"]).Distinct());
 
             Assert.Equal(command.EndsWith("Json") ? "[]" : "", Run.Reply(command, "categories"));
         }

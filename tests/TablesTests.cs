@@ -13,8 +13,8 @@ namespace AccessExec.Tests
         {
             // An empty parameter lists the plain tables.
             var tables = Run.Rows(command, "");
-            Assert.Equal(new[] { "categories", "products", "orders", "order_lines" }, tables.Select(row => row["name"]));
-            Assert.Equal(new[] { "0", "1", "2", "3" }, tables.Select(row => row["id"]));
+            Assert.Equal(new[] { "categories", "products", "orders", "order_lines", "returns" }, tables.Select(row => row["name"]));
+            Assert.Equal(new[] { "0", "1", "2", "3", "4" }, tables.Select(row => row["id"]));
             Assert.Equal(new[] { "6", "3" }, new[] { tables[1]["fields"], tables[1]["indexes"] });
 
             Assert.Equal(new[] { "order_details", "used_categories" }, Run.Rows(command, "VIEW").Select(row => row["name"]));
