@@ -905,6 +905,9 @@ namespace AccessExec
             List<Dictionary<string, dynamic>> list = new List<Dictionary<string, dynamic>>();
             Fields fields = null;
             string strTable = "";
+            // Each row's table, numbered in the order the recordset gives the tables.
+            Dictionary<Dictionary<string, dynamic>, int> tableOfRow = new Dictionary<Dictionary<string, dynamic>, int>();
+            int tableNo = 0;
             while (!rs.EOF)
             {
                 Dictionary<string,dynamic> row = new Dictionary<string,dynamic>();
@@ -915,7 +918,9 @@ namespace AccessExec
                 {
                     fields = getColumns(rs.Fields["TABLE_NAME"].Value);
                     strTable = rs.Fields["TABLE_NAME"].Value;
+                    tableNo++;
                 }
+                tableOfRow.Add(row, tableNo);
                 Table table = tables[rs.Fields["TABLE_NAME"].Value];
                 Column colum = table.Columns[rs.Fields["COLUMN_NAME"].Value];
 
@@ -956,9 +961,8 @@ namespace AccessExec
                 rs.MoveNext();
             }
 
-            // The sort uses ordinal position alone, across all tables. With several tables, the
-            // columns of different tables interleave by position instead of staying grouped.
-            list = list.OrderBy(a => a["ordinal_position"]).ToList();
+            // Each table's columns stay together, in ordinal position.
+            list = list.OrderBy(a => tableOfRow[a]).ThenBy(a => a["ordinal_position"]).ToList();
             string strData = Newtonsoft.Json.JsonConvert.SerializeObject(list);
                 
             return strData;
