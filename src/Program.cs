@@ -1276,7 +1276,7 @@ namespace AccessExec
         }
         /// <summary>
         /// Returns the first matching attribute code in this order: auto-increment 16, fixed 1,
-        /// hyperlink 32768, field attribute 4 gives 32, otherwise 2. The earlier checks win, so an
+        /// hyperlink 32768, the field's attribute flag 4 gives 32, otherwise 2. The earlier checks win, so an
         /// auto-increment hyperlink reports 16. Because the fixed branch already returned, the
         /// final else that returns 0 is never reached.
         /// </summary>
@@ -1297,7 +1297,7 @@ namespace AccessExec
                 return 32768;
             }
             else
-            if (fields[column.Name].Attributes == 4)
+            if ((fields[column.Name].Attributes & 4) == 4)
             {
                 return 32;
             }

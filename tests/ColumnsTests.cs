@@ -22,6 +22,8 @@ namespace AccessExec.Tests
             // A nullable fixed-width column: not required, and fixed.
             var added = columns["added"];
             Assert.Equal(new[] { "date", "False", "1" }, new[] { added["type"], added["required"], added["attributes"] });
+            // A nullable updatable column of variable width.
+            Assert.Equal("32", columns["notes"]["attributes"]);
 
             Assert.Equal(command.EndsWith("Json") ? "[]" : "", Run.Reply(command, "no_such_table"));
         }
