@@ -1277,8 +1277,8 @@ namespace AccessExec
         /// <summary>
         /// Returns the first matching attribute code in this order: auto-increment 16, fixed 1,
         /// hyperlink 32768, the field's attribute flag 4 gives 32, otherwise 2. The earlier checks
-        /// win, so an auto-increment hyperlink reports 16. Because the fixed branch already returned, the
-        /// final else that returns 0 is never reached.
+        /// win, so an auto-increment hyperlink reports 16. Because the fixed branch already
+        /// returned, the final else that returns 0 is never reached.
         /// </summary>
         private int defColumnAttribute(ADOX.Column column, ADODB.Fields fields )
         {
