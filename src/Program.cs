@@ -241,9 +241,9 @@ namespace AccessExec
 
                 catTables.ActiveConnection = conn;
 
-                ADOX.Tables tableList1 = catTables.Tables;
+                ADOX.Tables tables = catTables.Tables;
 
-                return serializeTablesJson(tableList1, tipo);
+                return serializeTablesJson(tables, tipo);
             }
             catch (Exception ex)
             {
@@ -397,10 +397,10 @@ namespace AccessExec
             {
                 ADOX.Catalog catTables = new ADOX.Catalog();
 
-                ADOX.Tables tableList1 = catTables.Tables;
+                ADOX.Tables tables = catTables.Tables;
                 catTables.ActiveConnection = conn;
 
-                return serializeTablesNM(tableList1, tipo);
+                return serializeTablesNM(tables, tipo);
             }
             catch (Exception ex)
             {
@@ -715,11 +715,11 @@ namespace AccessExec
                     // one column gives a row per column.
                     foreach (Column column in key.Columns)
                     {
-                        Dictionary<string,dynamic> dictionary2 = new Dictionary<string,dynamic>();
-                        dictionary2.Add("name", column.Name);
-                        dictionary2.Add("foreign_name", column.RelatedColumn);
+                        Dictionary<string,dynamic> fields = new Dictionary<string,dynamic>();
+                        fields.Add("name", column.Name);
+                        fields.Add("foreign_name", column.RelatedColumn);
                         Dictionary<string,dynamic> row = new Dictionary<string,dynamic>(dictionary);
-                        row.Add("fields", dictionary2);
+                        row.Add("fields", fields);
                         toReturnList.Add(row);
                     }
                 }
@@ -771,12 +771,12 @@ namespace AccessExec
                         
                         foreach (Column column in key.Columns)
                         {
-                            Dictionary<string,dynamic> dictionary2 = new Dictionary<string,dynamic>();
-                            dictionary2.Add("name", column.Name);
-                            dictionary2.Add("foreign_name", column.RelatedColumn);
+                            Dictionary<string,dynamic> fields = new Dictionary<string,dynamic>();
+                            fields.Add("name", column.Name);
+                            fields.Add("foreign_name", column.RelatedColumn);
                             // As in the single-table version, a row per column of the key.
                             Dictionary<string,dynamic> row = new Dictionary<string,dynamic>(dictionary);
-                            row.Add("fields", dictionary2);
+                            row.Add("fields", fields);
                             toReturnList.Add(row);
                         }
                     }
@@ -806,8 +806,8 @@ namespace AccessExec
                 row.Add("foreign", false);
                 foreach (Column col in index.Columns)
                 {
-                    Keys keys1 = table.Keys;
-                    foreach (Key key in keys1)
+                    Keys keys = table.Keys;
+                    foreach (Key key in keys)
                     {
                         if (key.Type == KeyTypeEnum.adKeyForeign)
                         {   
@@ -865,8 +865,8 @@ namespace AccessExec
                 row.Add("foreign", false);
                 foreach (Column col in index.Columns)
                 {
-                    Keys keys1 = table.Keys;
-                    foreach (Key key in keys1)
+                    Keys keys = table.Keys;
+                    foreach (Key key in keys)
                     {
                         if (key.Type == KeyTypeEnum.adKeyForeign)
                         {   
@@ -922,16 +922,16 @@ namespace AccessExec
                 }
                 tableOfRow.Add(row, tableNo);
                 Table table = tables[rs.Fields["TABLE_NAME"].Value];
-                Column colum = table.Columns[rs.Fields["COLUMN_NAME"].Value];
+                Column column = table.Columns[rs.Fields["COLUMN_NAME"].Value];
 
-                row.Add("name", colum.Name);
-                row.Add("allow_zero_length", colum.Properties["Jet OLEDB:Allow Zero Length"].Value);
+                row.Add("name", column.Name);
+                row.Add("allow_zero_length", column.Properties["Jet OLEDB:Allow Zero Length"].Value);
                 row.Add("default_value", rs.Fields["COLUMN_DEFAULT"].Value);
                 row.Add("ordinal_position", rs.Fields["ORDINAL_POSITION"].Value);
-                row.Add("attributes", defColumnAttribute(colum, fields));
+                row.Add("attributes", defColumnAttribute(column, fields));
                 // Attributes holds flags: a column with the nullable flag is not required, whatever
                 // other flag it carries.
-                if (colum.Attributes.HasFlag(ADOX.ColumnAttributesEnum.adColNullable))
+                if (column.Attributes.HasFlag(ADOX.ColumnAttributesEnum.adColNullable))
                 {
                     row.Add("required", false);
                 }
@@ -942,11 +942,11 @@ namespace AccessExec
                 // The size, scale and collation come from the probe recordset's field of the same
                 // name. A column that the probe does not expose makes the lookup throw, and the
                 // command returns an HResult.
-                row.Add("size", fields[colum.Name].DefinedSize);
-                row.Add("type", getDataType((int)colum.Type));
+                row.Add("size", fields[column.Name].DefinedSize);
+                row.Add("type", getDataType((int)column.Type));
                 
-                row.Add("collating_order", fields[colum.Name].Properties["COLLATINGSEQUENCE"].Value);
-                if ((bool)colum.Properties["AutoIncrement"].Value)
+                row.Add("collating_order", fields[column.Name].Properties["COLLATINGSEQUENCE"].Value);
+                if ((bool)column.Properties["AutoIncrement"].Value)
                 {
                     row.Add("auto_incr_field", "S");
                 }
@@ -954,8 +954,8 @@ namespace AccessExec
                 {
                     row.Add("auto_incr_field", "N");
                 }
-                row.Add("decimal", fields[colum.Name].NumericScale);
-                row.Add("unicode", colum.Properties["Jet OLEDB:Compressed UNICODE Strings"].Value);
+                row.Add("decimal", fields[column.Name].NumericScale);
+                row.Add("unicode", column.Properties["Jet OLEDB:Compressed UNICODE Strings"].Value);
 
                 list.Add(row);
                 rs.MoveNext();
