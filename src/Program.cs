@@ -189,8 +189,7 @@ namespace AccessExec
         // Altera o nome do banco de dados na string de conexão
         private void setBanco(string banco)
         {
-            StringBuilder sbStrBanco;
-            sbStrBanco = new StringBuilder();
+            StringBuilder sbStrBanco = new StringBuilder();
             // Appends the path and a closing ";" to the current strConn, not to a fresh prefix.
             // This relies on being called once per instance.
             sbStrBanco.Append(strConn);
@@ -619,13 +618,11 @@ namespace AccessExec
 
         /// <summary>
         /// Looks the query up in the catalog's Tables collection first, so an unknown name throws
-        /// there before the schema query runs. The list and row are not used.
+        /// there before the schema query runs.
         /// </summary>
         private string serializeJson(ADOX.Tables tables, string view)
         {
             Table tabView = tables[view];
-            List<Dictionary<string, dynamic>> list = new List<Dictionary<string, dynamic>>();
-            Dictionary<string,dynamic> row = new Dictionary<string,dynamic>();
 
             Recordset rs = getColumnsView(tabView.Name);
 
@@ -637,8 +634,6 @@ namespace AccessExec
         private string serializeNM(ADOX.Tables tables, string view)
         {
             Table tabView = tables[view];
-            List<Dictionary<string, dynamic>> list = new List<Dictionary<string, dynamic>>();
-            Dictionary<string,dynamic> row = new Dictionary<string,dynamic>();
 
             Recordset rs = getColumnsView(tabView.Name);
 
@@ -817,7 +812,7 @@ namespace AccessExec
                                 // and the empty catch treats that as "not in this key". The break
                                 // leaves only the key loop once a match is found. "foreign" stays
                                 // true for the rest of the index.
-                                Column col2 = key.Columns[col.Name];
+                                _ = key.Columns[col.Name];
                                 row["foreign"] = true;
                                 break;
                             }
@@ -872,7 +867,7 @@ namespace AccessExec
                         {   
                             try
                             {
-                                Column col2 = key.Columns[col.Name];
+                                _ = key.Columns[col.Name];
                                 row["foreign"] = true;
                                 break;
                             }
@@ -1165,10 +1160,8 @@ namespace AccessExec
         /// </summary>
         private Fields getColumns(string tableName)
         {
-            Recordset rsAux;
-            rsAux = new Recordset(); 
-            StringBuilder sbSql;
-            sbSql = new StringBuilder();
+            Recordset rsAux = new Recordset(); 
+            StringBuilder sbSql = new StringBuilder();
             sbSql.Append("SELECT TOP 1 * FROM ");
             sbSql.Append("[");
             sbSql.Append(tableName.Replace("]", "]]"));
@@ -1186,8 +1179,7 @@ namespace AccessExec
         /// </summary>
         private Fields getColumns(string sql, bool views)
         {
-            Recordset rsAux;
-            rsAux = new Recordset(); 
+            Recordset rsAux = new Recordset(); 
             // The prefix checks are case-sensitive and need the text to start exactly with these
             // words. Any other text falls through to the final branch.
             if (sql.IndexOf("SELECT ALL TOP") == 0)
@@ -1269,10 +1261,7 @@ namespace AccessExec
         /// </summary>
         private Recordset getColumnsView(string tableName)
         {
-            Recordset rsAux;
-           
-            rsAux = conn.OpenSchema(SchemaEnum.adSchemaColumns,new object[]{null,null,tableName,null});
-            return rsAux;
+            return conn.OpenSchema(SchemaEnum.adSchemaColumns,new object[]{null,null,tableName,null});
         }
         /// <summary>
         /// Returns the first matching attribute code in this order: auto-increment 16, fixed 1,
