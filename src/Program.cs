@@ -997,7 +997,7 @@ namespace AccessExec
                             // The id counter advances for error rows too, so ids stay dense across
                             // all rows that pass the filter.
                             row.Add("id", id++);
-                            row.Add("name", setUTF8(table.Name));
+                            row.Add("name", toLatin1(table.Name));
                             row.Add("data_created", table.DateCreated);
                             row.Add("last_updated", table.DateModified);
                             row.Add("type", table.Type);
@@ -1008,7 +1008,7 @@ namespace AccessExec
                         }
                     }
                     row.Add("id", id++);
-                    row.Add("name", setUTF8(table.Name));
+                    row.Add("name", toLatin1(table.Name));
                     row.Add("data_created", table.DateCreated);
                     row.Add("last_updated", table.DateModified);
                     row.Add("fields", table.Columns.Count);
@@ -1028,14 +1028,14 @@ namespace AccessExec
         /// come out as "?". Only the all-tables listing applies this. The single-table JSON and the
         /// text outputs use the raw name.
         /// </summary>
-        private string setUTF8(string valor)
+        private string toLatin1(string valor)
         {
-            Encoding enc1252 = Encoding.GetEncoding("iso-8859-1");
+            Encoding latin1 = Encoding.GetEncoding("iso-8859-1");
 
-            byte[] utf8Bytes = System.Text.Encoding.UTF8.GetBytes(valor);
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(valor);
 
-            utf8Bytes = Encoding.Convert (Encoding.UTF8, enc1252, utf8Bytes);
-            string result = enc1252.GetString(utf8Bytes);
+            bytes = Encoding.Convert (Encoding.UTF8, latin1, bytes);
+            string result = latin1.GetString(bytes);
 
             return result;
 
@@ -1054,7 +1054,7 @@ namespace AccessExec
                 if (!File.Exists(strPath))
                 {
                     row.Add("id", id++);
-                    row.Add("name", setUTF8(table.Name));
+                    row.Add("name", toLatin1(table.Name));
                     row.Add("data_created", table.DateCreated);
                     row.Add("last_updated", table.DateModified);
                     row.Add("type", table.Type);
