@@ -1405,8 +1405,8 @@ namespace AccessExec
                             sbData.Append(sep6);
                             sbData.Append(fields[campo]);
                             // The sep5 separator is written only for entries before the
-                            // second-to-last one. With the single-entry dictionary built by
-                            // serializeJson, j is 1 and Count - 1 is 0, so sep5 is never written.
+                            // second-to-last one. serializeJson builds two entries, name and
+                            // foreign_name, so Count - 1 is 1 and sep5 is never written.
                             if (j < (fields.Keys.Count - 1))
                             {
                                 sbData.Append(sep5);
@@ -1420,8 +1420,8 @@ namespace AccessExec
                         sbData.Append(sep3);
                         sbData.Append(row[key]);
                         // The counter i only advances for non-"fields" keys, while Count includes
-                        // "fields". The row therefore ends with a trailing sep2, and no sep2 is
-                        // written between the nested fields part and the next key.
+                        // "fields", so each of them is followed by sep2. "fields" is the last key,
+                        // so the row still ends without a sep2.
                         if (i < row.Keys.Count)
                         {
                             sbData.Append(sep2);
@@ -1467,7 +1467,7 @@ namespace AccessExec
                             sbData.Append(campo);
                             sbData.Append(sep6);
                             sbData.Append(fields[campo]);
-                            // Same rule as the all-tables version. For a one-entry "fields"
+                            // Same rule as the all-tables version. For the two-entry "fields"
                             // dictionary, no sep5 is appended.
                             if (j < (fields.Keys.Count - 1))
                             {
